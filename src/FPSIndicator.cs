@@ -24,6 +24,9 @@ public class FPSIndicator : MonoBehaviour
 
 	void Update()
 	{
+		// A frame that is paused, or pauses or resumes midway, has no rate: 0/0, 0 or 1/0 would spoil
+		// the average, so it is not counted.
+		if (Time.timeScale == 0 || Time.deltaTime == 0) return;
 		this.timeleft -= Time.deltaTime;
 		// Each frame adds its instantaneous rate scaled by timeScale. Averaging over the interval
 		// gives the mean per-frame rate, not frames divided by seconds.

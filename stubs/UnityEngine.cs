@@ -351,7 +351,7 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetInt(string key, int value) => Set(key, value.ToString());
-        public static void DeleteAll() => File.Delete(file);
+        public static void DeleteAll() { if (File.Exists(file)) File.Delete(file); }
 
         static void Set(string key, string value)
         {
