@@ -55,7 +55,7 @@ public static class Program
                 Engine.keys.Add(words[1]);
                 return "";
             case "pickup":
-                GameObject page = GameObject.FindGameObjectsWithTag("Page").OrderBy(p => Vector3.Distance(p.transform.position, eye.position)).FirstOrDefault();
+                GameObject page = GameObject.FindGameObjectsWithTag("Page").Where(p => p.collider.enabled).OrderBy(p => Vector3.Distance(p.transform.position, eye.position)).FirstOrDefault();
                 if (page == null) return "no page\n";
                 game.gameObject.SendMessage("FoundMcGuffin", page);
                 return "";

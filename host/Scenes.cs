@@ -129,15 +129,16 @@ public static class Scenes
         return basic;
     }
 
-    // level1 to level3: flat ground with its top at 0 and a corner at the origin, where the figure waits
-    // out of sight; a skybox, a tree per page holding the page markers of each difficulty, and the
-    // player's spawn points, facing the trees.
+    // level1 to level3: flat ground with its top at 0 and a corner at the origin, where a rock hides the
+    // figure while it waits; a skybox, a tree per page holding the page markers of each difficulty, and
+    // the player's spawn points, facing the trees.
     static void Level()
     {
         GameObject terrain = Box("Terrain", null, new Vector3(500, -0.5f, 500), new Vector3(1000, 1, 1000), "Terrain");
         FootstepSoundTerrain ground = terrain.AddComponent<FootstepSoundTerrain>();
         ground.textureMap = new Texture2D(4, 4);
         ground.audioItemName = "Footstep Grass";
+        Box("Rock", null, Vector3.zero, new Vector3(6, 8, 6));
         Make("Skybox", null, Vector3.zero, "Skybox").AddComponent<Renderer>();
         for (int i = 0; i < Pages; i++) SpawnParent(new Vector3(440 + 40 * i, 5, 540));
         foreach (int x in new[] { 480, 500, 520 }) Make("Respawn", null, new Vector3(x, 1, 500), "Respawn");

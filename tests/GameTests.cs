@@ -67,6 +67,7 @@ public class GameTests : IDisposable
         Assert.Equal("German", Localization.instance.currentLanguage);
         Assert.Equal("German", game.languagePopUpList.selection);
         Assert.True(game.touchController.active && !game.mouseController.active);
+        Assert.Contains("Ambient Wind 1", Show("audio"));
         Assert.Contains("Menu Music 1", Show("audio"));
         Assert.False(game.continueButton.gameObject.active);
         Assert.Equal(new Color(0, 1, 0).ToString(), game.logoSprite.color.ToString());
@@ -474,7 +475,7 @@ public class GameTests : IDisposable
         rock.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { new Vector3(0, 0, 1), new Vector3(0, 0, 5) } };
         Assert.Equal("(15.0, 0.0, 0.0)", TALVOLIOUtils.NearestVertexTo(rock.transform, new Vector3(14, 0, 0)).ToString());
 
-        Assert.True(TALVOLIOUtils.PlaceObject(null, new Vector3(300, 7, 300), out Vector3 onGround));
+        Assert.True(TALVOLIOUtils.PlaceObject(null, new Vector3(300, -5, 300), out Vector3 onGround));
         Assert.Equal("(300.0, 0.0, 300.0)", onGround.ToString());
         Assert.False(TALVOLIOUtils.PlaceObject(null, new Vector3(-5, 7, 300), out Vector3 offGround));
         Assert.Equal("(-5.0, 7.0, 300.0)", offGround.ToString());
