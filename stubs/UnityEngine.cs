@@ -122,11 +122,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 position) => Quaternion.Inverse(rotation) * (position - this.position);
     }
 
-    public struct Vector2
-    {
-        public float x, y;
-        public Vector2(float x, float y) { this.x = x; this.y = y; }
-    }
+    public struct Vector2 { public float x, y; }
 
     public struct Vector3
     {
