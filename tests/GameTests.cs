@@ -176,7 +176,7 @@ public class GameTests : IDisposable
         Assert.Equal(150, Camera.main.farClipPlane);
         Assert.True(PlayerPrefsX.GetBool("EnableImageEffects", false));
         Assert.NotNull(Camera.main.GetComponent<Vignetting>());
-        Assert.Equal("world: fog True, far 150, background RGBA(0.000, 0.000, 0.000, 0.000), screen 640x360", "world: " + Show("world"));
+        Assert.Equal("fog True, far 150, background RGBA(0.000, 0.000, 0.000, 0.000), screen 640x360", Show("world"));
         Assert.Equal(2, QualitySettings.antiAliasing);
         Assert.Equal("French", Localization.instance.currentLanguage);
         Run("OnUseLowRezCheckboxClicked false", "OnAntiAliasActivate false", "OnFogActivate false");
