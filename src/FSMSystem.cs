@@ -19,9 +19,7 @@ public class FSMSystem : MonoBehaviour {
     /// </summary>
     public void GoToState(FSMState state) {
         while (stack.Count > 0) {
-            FSMState top = stack[stack.Count - 1];
-            stack.RemoveAt(stack.Count - 1);
-            top.OnExit();
+            ExitTop();
         }
         stack.Add(state);
         state.OnEnter();
@@ -39,12 +37,16 @@ public class FSMSystem : MonoBehaviour {
     /// The top state exits, and the one under it enters again.
     /// </summary>
     public void PopState() {
-        FSMState top = stack[stack.Count - 1];
-        stack.RemoveAt(stack.Count - 1);
-        top.OnExit();
+        ExitTop();
         if (stack.Count > 0) {
             stack[stack.Count - 1].OnEnter();
         }
+    }
+
+    private void ExitTop() {
+        FSMState top = stack[stack.Count - 1];
+        stack.RemoveAt(stack.Count - 1);
+        top.OnExit();
     }
 
     void Update() {
