@@ -6,7 +6,7 @@ public class FootstepSound : MonoBehaviour{
 	/// <summary>
 	/// Plays the configured item at the hit point.
 	/// </summary>
-	public void PlayFootstep( RaycastHit hit)
+	public virtual void PlayFootstep( RaycastHit hit)
 	{
 		AudioController.Play(audioItemName, hit.point);
 	}

@@ -5,10 +5,10 @@ public class FootstepSoundTerrain : FootstepSound
 	public Texture2D textureMap;
 
 	/// <summary>
-	/// This method hides the base method instead of overriding it. FootstepController calls it
-	/// through a FootstepSound reference, so the base version runs.
+	/// Overrides the base method, so FootstepController's call through a FootstepSound reference
+	/// runs this one.
 	/// </summary>
-	void PlayFootstep( RaycastHit hit)
+	public override void PlayFootstep( RaycastHit hit)
 	{
 		Vector2 tPos = hit.textureCoord;
 		// textureCoord ranges from 0 to 1, so multiplying by the size gives pixel indices. Reading

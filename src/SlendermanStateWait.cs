@@ -64,6 +64,7 @@ public class SlendermanStateWait : FSMState {
             if (!parent.navMeshAgent.enabled) {
                 Debug.Log("Couldn't place agent. Trying aging");
                 parent.GoToState(parent.slendermanStateIdle);
+                return;
             }
             parent.slendermanSkinnedMeshRenderer.enabled = true;
             // Tentacles appear only once more than half the objects are found.

@@ -69,7 +69,11 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
     }
 
-    public class Behaviour : Component { public bool enabled = true; }
+    public class Behaviour : Component
+    {
+        bool on = true;
+        public virtual bool enabled { get => on; set => on = value; }
+    }
 
     public class MonoBehaviour : Behaviour
     {
@@ -263,6 +267,18 @@ namespace UnityEngine
         public Vector3 destination { get => target; set { target = value; hasPath = true; } }
         public void SetDestination(Vector3 target) => destination = target;
         public void ResetPath() => hasPath = false;
+
+        // The navigation mesh is the top of the object tagged "Terrain": an agent switched on beyond
+        // its edge can't be placed there and stays off.
+        public override bool enabled { get => base.enabled; set => base.enabled = value && OnMesh(); }
+        bool OnMesh()
+        {
+            GameObject ground = GameObject.FindGameObjectWithTag("Terrain");
+            BoxCollider box = ground == null ? null : ground.GetComponent<BoxCollider>();
+            if (box == null) return false;
+            Vector3 way = transform.position - box.transform.position;
+            return Math.Abs(way.x) <= box.size.x / 2 && Math.Abs(way.z) <= box.size.z / 2;
+        }
 
         void Update()
         {

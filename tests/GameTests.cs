@@ -313,6 +313,17 @@ public class GameTests : IDisposable
         Assert.Equal(tentacles, game.slendermanBasic.tentacleSkinnedMeshRenderer.enabled);
     }
 
+    [Fact]
+    public void WaitTriesAgainWhenTheAgentCantBePlacedBeyondTheTerrainsEdge()
+    {
+        GameManager game = NewGame("Hard");
+        Run("move 999.5 1 999.5", "look 900 1 900", "frames 500");
+        Assert.StartsWith("hidden", Show("slenderman"));
+        Run("move 500 1 500");
+        RunUntilShown(game.slendermanBasic);
+        Assert.True(game.slendermanBasic.navMeshAgent.enabled);
+    }
+
     [Theory]
     [InlineData(10, 1, "walk")]
     [InlineData(24, 2, "hidden")]
@@ -384,16 +395,17 @@ public class GameTests : IDisposable
     {
         NewGame();
         int Steps() => AudioController.playing.Count(o => o.audioID == "Footstep Grass");
-        int before = Steps();
+        int Pixels() => log.ToString().Split("pixel = ").Length - 1;
+        int before = Steps(), pixels = Pixels();
         Run($"move {Eye.position.x} 1 {Eye.position.z + 3}", "frames");
         Assert.Equal(before, Steps());
         Run($"move {Eye.position.x} 1 {Eye.position.z + 2}", "frames");
         Assert.Equal(before + 1, Steps());
-        Assert.DoesNotContain("pixel = ", log.ToString());
+        Assert.Equal(pixels + 1, Pixels());
         Run("UpdateFootsteps");
         Assert.Equal(before + 2, Steps());
         Assert.Contains("walking on Terrain", log.ToString());
-        Assert.Contains("pixel = ", log.ToString());
+        Assert.Equal(pixels + 2, Pixels());
     }
 
     [Fact]
