@@ -247,8 +247,7 @@ public class GameManager : MonoBehaviour
 	{
 		if (version == Version.Free)
 		{
-			Color c = new Color(0, 1, 0);
-			logoSprite.color = c;
+			logoSprite.color = new Color(0, 1, 0);
 		}
 	}
 	
@@ -1373,8 +1372,6 @@ public class GameManager : MonoBehaviour
 			
 			if (Physics.Raycast(cam.transform.position, -Vector3.up, out hit))
 			{				
-				float footStepDist = hit.distance;
-				
 				Debug.Log("walking on " + hit.collider.gameObject.name);
 
 				hit.collider.gameObject.SendMessage("PlayFootstep", hit);	
