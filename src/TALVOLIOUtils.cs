@@ -81,10 +81,10 @@ public class TALVOLIOUtils : MonoBehaviour
 			// currently not adjusting rotation
 			
 			pt.y = 10000;
-			RaycastHit hit2;
-			if (Physics.Raycast(pt, -Vector3.up, out hit2))
+			RaycastHit hit;
+			if (Physics.Raycast(pt, -Vector3.up, out hit))
 			{
-					outPt = hit2.point;
+					outPt = hit.point;
 				return true;
 			}	
 			else
