@@ -69,11 +69,7 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
     }
 
-    public class Behaviour : Component
-    {
-        bool on = true;
-        public virtual bool enabled { get => on; set => on = value; }
-    }
+    public class Behaviour : Component { public virtual bool enabled { get; set; } = true; }
 
     public class MonoBehaviour : Behaviour
     {
